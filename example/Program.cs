@@ -7,10 +7,10 @@ using UnityEngine;
 var plugin = new Plugin();
 typeof(Plugin).GetMethod("Awake", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(plugin, null);
 
-Item Scrap(string name, int value, bool whole) =>
-    new() { name = name, minValue = value, maxValue = value, spawnPrefab = whole ? new GameObject { name = name } : null };
-IndoorMapHazardType Hazard(string name, bool whole) => new() { name = name, prefabToSpawn = whole ? new GameObject { name = name } : null };
-SpawnableOutsideObject Outside(string name, bool whole) => new() { name = name, prefabToSpawn = whole ? new GameObject { name = name } : null };
+GameObject Prefab(string name, bool whole) => whole ? new GameObject { name = name } : null;
+Item Scrap(string name, int value, bool whole) => new() { name = name, minValue = value, maxValue = value, spawnPrefab = Prefab(name, whole) };
+IndoorMapHazardType Hazard(string name, bool whole) => new() { name = name, prefabToSpawn = Prefab(name, whole) };
+SpawnableOutsideObject Outside(string name, bool whole) => new() { name = name, prefabToSpawn = Prefab(name, whole) };
 
 var whole = new SelectableLevel
 {

@@ -134,9 +134,7 @@ public class PluginTests
     public void Failed_check_is_logged_and_spawning_goes_on()
     {
         var level = new SelectableLevel { indoorMapHazards = { new() { hazardType = Hazard("NoRound", false) } } };
-        StartOfRound.Instance = null!;
-        int start = Log.GetStringBuilder().Length;
-        new RoundManager { currentLevel = level }.SpawnMapObjects();
-        Assert.Contains("[Error: RoundManagerObjectReferenceFix] Indoor hazard check failed, continuing with vanilla behaviour", Log.ToString()[start..]);
+        var log = Spawn(r => { StartOfRound.Instance = null!; r.SpawnMapObjects(); }, level);
+        Assert.Contains("[Error: RoundManagerObjectReferenceFix] Indoor hazard check failed, continuing with vanilla behaviour", log);
     }
 }
