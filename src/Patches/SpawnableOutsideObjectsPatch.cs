@@ -37,9 +37,9 @@ public class SpawnableOutsideObjectsPatch
                 continue;
             }
 
-            var spawnAbleObject = entry.spawnableObject;
+            var spawnableObject = entry.spawnableObject;
 
-            if (spawnAbleObject == null)
+            if (spawnableObject == null)
             {
                 if (Plugin.FirstTime($"outside-null-object:{level.name}:{i}"))
                     Plugin.Logger.LogWarning($"Outside object at index {i} in '{level.name}' has null spawnableObject, removing from spawn list");
@@ -49,10 +49,10 @@ public class SpawnableOutsideObjectsPatch
                 continue;
             }
 
-            if (spawnAbleObject.prefabToSpawn != null)
+            if (spawnableObject.prefabToSpawn != null)
             {
-                if (Plugin.FirstTime($"outside-ok:{spawnAbleObject.name}"))
-                    Plugin.Logger.LogInfo($"Outside object '{spawnAbleObject.name}' | Prefab: {spawnAbleObject.prefabToSpawn.name} OK");
+                if (Plugin.FirstTime($"outside-ok:{spawnableObject.name}"))
+                    Plugin.Logger.LogInfo($"Outside object '{spawnableObject.name}' | Prefab: {spawnableObject.prefabToSpawn.name} OK");
                 continue;
             }
 
@@ -62,20 +62,20 @@ public class SpawnableOutsideObjectsPatch
                 .Where(l => l?.spawnableOutsideObjects != null)
                 .SelectMany(l => l.spawnableOutsideObjects)
                 .FirstOrDefault(o => o?.spawnableObject?.prefabToSpawn != null &&
-                                     o.spawnableObject.name == spawnAbleObject.name)
+                                     o.spawnableObject.name == spawnableObject.name)
                 ?.spawnableObject;
 
             if (vanillaObject != null)
             {
-                Plugin.Logger.LogWarning($"Outside object '{spawnAbleObject.name}' has null prefab, resolving from vanilla level");
+                Plugin.Logger.LogWarning($"Outside object '{spawnableObject.name}' has null prefab, resolving from vanilla level");
                 // Writes onto the shared object, so later rounds find it already repaired and take
                 // the OK branch.
-                spawnAbleObject.prefabToSpawn = vanillaObject.prefabToSpawn;
+                spawnableObject.prefabToSpawn = vanillaObject.prefabToSpawn;
             }
             else
             {
-                if (Plugin.FirstTime($"outside-removed:{spawnAbleObject.name}"))
-                    Plugin.Logger.LogWarning($"Outside object '{spawnAbleObject.name}' has null prefab, removing from spawn list");
+                if (Plugin.FirstTime($"outside-removed:{spawnableObject.name}"))
+                    Plugin.Logger.LogWarning($"Outside object '{spawnableObject.name}' has null prefab, removing from spawn list");
                 // No donor found, so the entry is silenced the same way as a null object.
                 entry.randomAmount = new AnimationCurve();
             }
