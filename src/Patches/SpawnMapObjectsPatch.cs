@@ -28,14 +28,14 @@ public class SpawnMapObjectsPatch
             {
                 // Unlike the outside patch, these warnings are not deduplicated and repeat every
                 // round.
-                Plugin.Logger.LogWarning($"Null indoor hazard entry in spawn list");
+                Plugin.Logger.LogWarning("Null indoor hazard entry in spawn list");
                 continue;
             }
 
             var hazardType = entry.hazardType;
             if (hazardType == null)
             {
-                Plugin.Logger.LogWarning($"Null hazard type entry in spawn list");
+                Plugin.Logger.LogWarning("Null hazard type entry in spawn list");
                 continue;
             }
 
