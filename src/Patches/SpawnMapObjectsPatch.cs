@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace RoundManagerObjectReferenceFix.Patches;
 
-// Fix null prefabSpawned objects for indoor hazards
+// Fixes null prefabToSpawn objects for indoor hazards
 [HarmonyPatch(typeof(RoundManager), nameof(RoundManager.SpawnMapObjects))]
 public class SpawnMapObjectsPatch
 {

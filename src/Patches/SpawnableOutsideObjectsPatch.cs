@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace RoundManagerObjectReferenceFix.Patches;
 
-// Fixes null prefabSpawned objects for outside hazards before RoundManager.SpawnOutsideHazards.
+// Fixes null prefabToSpawn objects for outside hazards before RoundManager.SpawnOutsideHazards.
 [HarmonyPatch(typeof(RoundManager), nameof(RoundManager.SpawnOutsideHazards))]
 public class SpawnableOutsideObjectsPatch
 {
