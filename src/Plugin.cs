@@ -11,7 +11,7 @@ public class Plugin : BaseUnityPlugin
     /// <summary>
     /// Assigned in Awake before patches are applied, so every patch can log through it.
     /// </summary>
-    internal static ManualLogSource Logger = null!;
+    internal static new ManualLogSource Logger = null!;
 
     // Suppresses repeat warnings to avoid spamming the log, triggers once per unique key per session
     private static readonly HashSet<string> Logged = new();
