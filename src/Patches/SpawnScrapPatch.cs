@@ -21,7 +21,6 @@ public class SpawnScrapPatch
     }
 
     // Closest replacement by value
-    // Only works if one or both broken items have generic values, otherwise we take random
     static Item PickReplacement(Item broken, List<Item> validItems)
     {
         // Items whose min and max are both zero or below carry no value to compare, so any valid
